@@ -87,8 +87,11 @@ namespace Spotlight
 
                 await mainWindow.ShowDisplayDialog();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // Report the failure and end the program, which would otherwise run on with no window.
+                MessageBox.Show(ex.Message, AppName, MessageBoxButton.OK, MessageBoxImage.Error);
+                Shutdown();
             }
         }
 
